@@ -55,6 +55,7 @@ namespace Telviro
 
         private int udpPort = 6000;
         private int detectResponseWait = 200;
+        private string probeAddress = "8.8.8.8";
 
         public PrinterLanScan()
         {
@@ -93,6 +94,11 @@ namespace Telviro
             udpPort = fp210.EthernetConfig.UdpPort;
         }
 
+        public void SetProbeAddress(string Address)
+        {
+            probeAddress = Address;
+        }
+
         public int GetUdpPort()
         {
             return udpPort;
@@ -103,7 +109,7 @@ namespace Telviro
             IPAddress LocalIP = IPAddress.None;
             using (Socket s = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, 0))
             {
-                s.Connect("8.8.8.8", 65530);
+                s.Connect(probeAddress, 65530);
                 IPEndPoint endPoint = s.LocalEndPoint as IPEndPoint;
                 LocalIP = endPoint.Address;
             }
