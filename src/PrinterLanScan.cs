@@ -157,9 +157,10 @@ namespace Telviro
         {
             List<PrinterInfo> printers = new List<PrinterInfo>();
 
-            UdpClient udpClient = new UdpClient(udpPort);
+            using UdpClient udpClient = new UdpClient();
             udpClient.EnableBroadcast = true;
             udpClient.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
+            udpClient.Client.Bind(new IPEndPoint(IPAddress.Any, udpPort));
 
             byte[] cmdSendByte = Encoding.ASCII.GetBytes("who_are_you\n");
             udpClient.Send(cmdSendByte, cmdSendByte.Length, new IPEndPoint(IPAddress.Broadcast, udpPort));
