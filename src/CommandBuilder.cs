@@ -19,7 +19,7 @@ namespace Telviro
                     return command.ToArray();
                 else
                 {
-                    command.Add(0x20); // this is space in ASCII
+                    command.Add(fp210.SP); // this is space in ASCII
                     return command.ToArray();
                 }
             }
