@@ -145,9 +145,9 @@ namespace Telviro
         {
             IPAddress LocalIP = GetLocalIP();
             IPAddress Subnetmask = GetSubnetmask(LocalIP);
-            uint iIPv4mask = BitConverter.ToUInt32(LocalIP.GetAddressBytes(), 0);
+            uint iIPv4Addr = BitConverter.ToUInt32(LocalIP.GetAddressBytes(), 0);
             uint iMaskSubnet = BitConverter.ToUInt32(Subnetmask.GetAddressBytes(), 0);
-            uint dwBroadCastAddr = iIPv4mask | ~iMaskSubnet;
+            uint dwBroadCastAddr = iIPv4Addr | ~iMaskSubnet;
             IPAddress LocalBroadcastIP = new IPAddress(BitConverter.GetBytes(dwBroadCastAddr));
 
             return LocalBroadcastIP;
