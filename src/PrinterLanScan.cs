@@ -107,7 +107,7 @@ namespace Telviro
         public IPAddress GetLocalIP()
         {
             IPAddress LocalIP = IPAddress.None;
-            using (Socket s = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, 0))
+            using (Socket s = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Unspecified))
             {
                 s.Connect(probeAddress, 65530);
                 IPEndPoint endPoint = s.LocalEndPoint as IPEndPoint;
