@@ -148,9 +148,8 @@ namespace Telviro
             uint iIPv4Addr = BitConverter.ToUInt32(LocalIP.GetAddressBytes(), 0);
             uint iMaskSubnet = BitConverter.ToUInt32(Subnetmask.GetAddressBytes(), 0);
             uint dwBroadCastAddr = iIPv4Addr | ~iMaskSubnet;
-            IPAddress LocalBroadcastIP = new IPAddress(BitConverter.GetBytes(dwBroadCastAddr));
 
-            return LocalBroadcastIP;
+            return new IPAddress(BitConverter.GetBytes(dwBroadCastAddr));
         }
 
         public List<PrinterInfo> GetPrinters()
